@@ -1,0 +1,353 @@
+using System;
+using System.Windows.Forms;
+
+namespace me_anal_mcmc
+{
+    public partial class DrawResults : Form
+    {
+        private System.Windows.Forms.Button buttonSave;
+        private System.Windows.Forms.Button buttonMEFunc;
+        private System.Windows.Forms.Button buttonA;
+        private System.Windows.Forms.Button buttonB;
+        private System.Windows.Forms.Button buttonClose;
+        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.Button buttonC;
+        private System.Windows.Forms.Button buttonSgm;
+        private System.Windows.Forms.SaveFileDialog saveFileDialog1;
+        private System.ComponentModel.Container components = null;
+
+        /// <summary>
+        /// pw and ph are the plot bitmap width and height, set in DispWalking.
+        /// </summary>
+        private int pw, ph;
+
+        public Mcmc.McmcSampler mcmc;
+        public System.IO.StreamWriter fout;
+        private int x0, y0, x1, y1;
+
+        private DispMessage cf;
+
+        private double gw, gh;
+
+        public DrawResults()
+        {
+            
+            //
+            // Windows フォーム デザイナ サポートに必要です。
+            //
+            InitializeComponent();
+
+        }
+
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (components != null)
+                {
+                    components.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows フォーム デザイナで生成されたコード
+        /// <summary>
+        /// デザイナ サポートに必要なメソッドです。このメソッドの内容を
+        /// コード エディタで変更しないでください。
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.buttonSave = new System.Windows.Forms.Button();
+            this.buttonMEFunc = new System.Windows.Forms.Button();
+            this.buttonA = new System.Windows.Forms.Button();
+            this.buttonB = new System.Windows.Forms.Button();
+            this.buttonClose = new System.Windows.Forms.Button();
+            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.buttonC = new System.Windows.Forms.Button();
+            this.buttonSgm = new System.Windows.Forms.Button();
+            this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // buttonSave
+            // 
+            this.buttonSave.Location = new System.Drawing.Point(1, 0);
+            this.buttonSave.Name = "buttonSave";
+            this.buttonSave.Size = new System.Drawing.Size(75, 23);
+            this.buttonSave.TabIndex = 0;
+            this.buttonSave.Text = "Save";
+            this.buttonSave.UseVisualStyleBackColor = true;
+            this.buttonSave.Click += new System.EventHandler(this.buttonSave_Click);
+            // 
+            // buttonMEFunc
+            // 
+            this.buttonMEFunc.Location = new System.Drawing.Point(1, 170);
+            this.buttonMEFunc.Name = "buttonMEFunc";
+            this.buttonMEFunc.Size = new System.Drawing.Size(75, 23);
+            this.buttonMEFunc.TabIndex = 2;
+            this.buttonMEFunc.Text = "ME funciton";
+            this.buttonMEFunc.UseVisualStyleBackColor = true;
+            this.buttonMEFunc.Click += new System.EventHandler(this.buttonMEFunc_Click);
+            // 
+            // buttonA
+            // 
+            this.buttonA.Location = new System.Drawing.Point(1, 54);
+            this.buttonA.Name = "buttonA";
+            this.buttonA.Size = new System.Drawing.Size(75, 23);
+            this.buttonA.TabIndex = 3;
+            this.buttonA.Text = "a";
+            this.buttonA.UseVisualStyleBackColor = true;
+            this.buttonA.Click += new System.EventHandler(this.buttonA_Click);
+            // 
+            // buttonB
+            // 
+            this.buttonB.Location = new System.Drawing.Point(1, 83);
+            this.buttonB.Name = "buttonB";
+            this.buttonB.Size = new System.Drawing.Size(75, 23);
+            this.buttonB.TabIndex = 4;
+            this.buttonB.Text = "b";
+            this.buttonB.UseVisualStyleBackColor = true;
+            this.buttonB.Click += new System.EventHandler(this.buttonB_Click);
+            // 
+            // buttonClose
+            // 
+            this.buttonClose.Location = new System.Drawing.Point(1, 235);
+            this.buttonClose.Name = "buttonClose";
+            this.buttonClose.Size = new System.Drawing.Size(75, 23);
+            this.buttonClose.TabIndex = 7;
+            this.buttonClose.Text = "Close";
+            this.buttonClose.UseVisualStyleBackColor = true;
+            this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
+            // 
+            // pictureBox1
+            // 
+            this.pictureBox1.Location = new System.Drawing.Point(171, 98);
+            this.pictureBox1.Name = "pictureBox1";
+            this.pictureBox1.Size = new System.Drawing.Size(100, 50);
+            this.pictureBox1.TabIndex = 6;
+            this.pictureBox1.TabStop = false;
+            // 
+            // buttonC
+            // 
+            this.buttonC.Location = new System.Drawing.Point(1, 112);
+            this.buttonC.Name = "buttonC";
+            this.buttonC.Size = new System.Drawing.Size(75, 23);
+            this.buttonC.TabIndex = 5;
+            this.buttonC.Text = "c";
+            this.buttonC.UseVisualStyleBackColor = true;
+            this.buttonC.Click += new System.EventHandler(this.buttonC_Click);
+            // 
+            // buttonSgm
+            // 
+            this.buttonSgm.Location = new System.Drawing.Point(1, 141);
+            this.buttonSgm.Name = "buttonSgm";
+            this.buttonSgm.Size = new System.Drawing.Size(75, 23);
+            this.buttonSgm.TabIndex = 6;
+            this.buttonSgm.Text = "Sigma";
+            this.buttonSgm.UseVisualStyleBackColor = true;
+            this.buttonSgm.Click += new System.EventHandler(this.buttonSgm_Click);
+            // 
+            // DrawResults
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(596, 402);
+            this.Controls.Add(this.buttonSgm);
+            this.Controls.Add(this.buttonC);
+            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.buttonClose);
+            this.Controls.Add(this.buttonB);
+            this.Controls.Add(this.buttonA);
+            this.Controls.Add(this.buttonMEFunc);
+            this.Controls.Add(this.buttonSave);
+            this.Name = "DrawResults";
+            this.Text = "DrawResults";
+            this.Load += new System.EventHandler(this.DrawResults_Load);
+            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            this.ResumeLayout(false);
+
+        }
+        #endregion
+
+        private void buttonClose_Click(object sender, EventArgs e)
+        {
+            this.Close(); 
+        }
+
+        int xpos(double x)
+        {
+            // x is taken as a fraction of the plot width.
+            return (int) (pw*(x));
+        }
+
+        int ypos(double y)
+        {
+            double ytmp;
+            ytmp = (double)(this.ph);
+            // This maps y=0 to 90% of the height and y=1 to 10%. For example, ph=500 gives 450 and
+            // 50.
+            return (int)(ytmp * 0.9 - ytmp * y * 0.8);
+
+        }
+
+        void DispWalking()
+        {
+            // The window is maximized and updated first so that ClientSize below reflects the
+            // maximized size.
+            this.WindowState = FormWindowState.Maximized;
+            this.Update();
+
+            // The plot width leaves room on the left for the button column, which is the close
+            // button width plus 3 pixels.
+            pw = ClientSize.Width - 3 - buttonClose.Width;
+            ph = ClientSize.Height;
+
+
+            // The picture box is aligned to the right edge and fills the full height.
+            pictureBox1.Left = ClientSize.Width - pw;
+            pictureBox1.Top = 0;
+            pictureBox1.Width = pw;
+            pictureBox1.Height = ph;
+            pictureBox1.Image = new System.Drawing.Bitmap(pw, ph);
+
+            System.Drawing.Graphics g
+                = System.Drawing.Graphics.FromImage(pictureBox1.Image);
+
+            System.Drawing.Brush brush
+                = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+            g.FillRectangle(brush, 0, 0, pw, ph);
+            Application.DoEvents();
+
+            Module1.abt = 0;
+            Module1.abu = 0;
+            Module1.abv = 0; Module1.abw = 0;
+
+
+            buttonMEFunc.Enabled = false;
+
+
+        }
+
+        private void DrawResults_Load(object sender, EventArgs e)
+        {
+            DispWalking();
+
+        }
+
+        int xpos1(double v)
+        {
+            return (int)((x1 - x0) * v + x0);
+        }
+
+        int ypos1(double v)
+        {
+            return (int)(y0 - (y0 - y1) * v);
+        }
+        unsafe private void buttonMEFunc_Click(object sender, EventArgs e)
+        {
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pictureBox1.Image);
+            System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+            g.FillRectangle(brush, 0, 0, pw, ph);
+
+            // The axes span 5% to 95% of the width and 85% (bottom) to 10% (top) of the height,
+            // and xpos1 and ypos1 map 0..1 onto them. For example, pw=1000 gives x0=50, x1=950,
+            // and xpos1(0.5)=500.
+            x0 = (int)((double)(pw) * 0.05); x1 = (int)((double)(pw) * 0.95);
+            y0 = (int)((double)(ph) * 0.85); y1 = (int)((double)(ph) * 0.1);
+
+            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
+            g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(1), ypos1(0));
+            g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(0), ypos1(1));
+            int i;
+            double mpt = 0, x, u; int n, t1;
+            double by;
+            // mpt is the largest Module1.acn value, never below 0, and it scales point heights
+            // into 0..1.
+            for (i = 0; i < Module1.acp; i++)
+            {
+                by =  Module1.acn[i];
+                if (mpt < by) mpt = by;
+            }
+            // The circle radius n is the pixel height of 1% of the y axis. Subtracting n centres
+            // each circle on its point.
+            n = ypos1(0) - ypos1(0.01);
+            System.Drawing.Pen pen1 = new System.Drawing.Pen(System.Drawing.Color.Blue, 2);
+            for (i = 0; i < Module1.acp; i++)
+            {
+                g.DrawEllipse(
+                        pen1,
+                        xpos1((Module1.aco[i]) / Module1.acl) - n,
+                        ypos1((Module1.acn[i]) / mpt) - n,
+                        n * 2, n * 2);
+
+
+            }
+
+            Application.DoEvents();
+
+            // Reassigning the same image makes the picture box show what was drawn into its
+            // bitmap.
+            this.pictureBox1.Image = this.pictureBox1.Image;
+
+           
+
+            // The curve is drawn as segments from x=100 to 2000 in steps of 10, a fixed range that
+            // does not depend on the data.
+            for (i = 100; i < 2000; i += 10)
+            {
+                t1 = i + 10;
+                u = t1; x = i;
+                g.DrawLine(pen,
+                  xpos1(x / Module1.acl), ypos1((Module1.dyv(x, Module1.aca, Module1.abz, Module1.aby)) / mpt),
+                  xpos1(u / Module1.acl), ypos1((Module1.dyv(u, Module1.aca, Module1.abz, Module1.aby)) / mpt)
+                );
+            }
+
+            System.Drawing.Brush textBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+            // The font height is 3% of the plot height.
+            System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)((double)(ph) * 0.03), System.Drawing.GraphicsUnit.Pixel);
+            string str; double aa,bb,cc,dd,ee;
+            aa = Module1.aca;
+            bb = Module1.abz;
+            cc = Module1.aby;
+            str = "a = " + aa.ToString("F3") + "   b = " + bb.ToString("F3") + "   c = " + cc.ToString("F3");
+            g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
+            // fout must be opened by the caller before this button is used.
+            fout.WriteLine();
+            ee = Module1.aby;
+            dd = Module1.abz;
+            cc = Module1.aca;
+            // The file uses the same a, b, c order and values as the chart label above.
+            fout.WriteLine("MAP_a = " + cc.ToString("F3") + "   MAP_b = " + dd.ToString("F3") + "   MAP_c = " + ee.ToString("F3"));
+
+
+
+        }
+
+        private void buttonSave_Click(object sender, EventArgs e)
+        {
+            this.saveFileDialog1.Filter = "Bitmap (*.bmp)|*.bmp";
+            this.saveFileDialog1.Title = "File name ?";
+
+            // Any result other than Cancel saves the bitmap to the chosen name.
+            if (this.saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
+            {
+                this.pictureBox1.Image.Save(this.saveFileDialog1.FileName);
+                MessageBox.Show(this.saveFileDialog1.FileName + " was saved.");
+            }
+
+        }
+        /// <summary>
+        /// These map from the origin (x0, y0) using the scales gw and gh.
+        /// </summary>
+        int xpos2(double x){
+            return (int)(gw * x + x0);
+        }
+
+        int ypos2(double y){
+            return (int)(y0 - gh * y);
+        }
+    }
+}
