@@ -349,5 +349,88 @@ namespace me_anal_mcmc
         int ypos2(double y){
             return (int)(y0 - gh * y);
         }
+
+        /// <summary>
+        /// Draws the histogram of the NSimu values of chain in 50 bins from its smallest to its
+        /// largest value, labels it with name, its MAP and its range, and returns the MAP, the
+        /// centre of the highest bin. ME function is enabled once the a, b and c plots are done.
+        /// </summary>
+        unsafe private double DrawPosterior(double* chain, string name)
+        {
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pictureBox1.Image);
+            System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+            g.FillRectangle(brush, 0, 0, pw, ph);
+
+            x0 = (int)((double)(pw) * 0.05); x1 = (int)((double)(pw) * 0.95);
+            y0 = (int)((double)(ph) * 0.85); y1 = (int)((double)(ph) * 0.1);
+
+            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
+            g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(1), ypos1(0));
+            g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(0), ypos1(1));
+
+            int i, k, nb = 50, kmax = 0;
+            int[] cnt = new int[nb];
+            double mn = chain[0], mx = chain[0], bw, map;
+            for (i = 1; i < mcmc.NSimu; i++)
+            {
+                if (mn > chain[i]) mn = chain[i];
+                if (mx < chain[i]) mx = chain[i];
+            }
+            // A chain that never moved still gets a bin width.
+            bw = (mx > mn ? mx - mn : 1.0) / nb;
+            for (i = 0; i < mcmc.NSimu; i++)
+            {
+                k = (int)((chain[i] - mn) / bw);
+                if (k >= nb) k = nb - 1;
+                cnt[k]++;
+            }
+            for (k = 1; k < nb; k++)
+            {
+                if (cnt[kmax] < cnt[k]) kmax = k;
+            }
+            map = mn + (kmax + 0.5) * bw;
+
+            gw = (double)(x1 - x0) / (bw * nb);
+            gh = (double)(y0 - y1) / cnt[kmax];
+            System.Drawing.Brush barBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
+            for (k = 0; k < nb; k++)
+            {
+                g.FillRectangle(barBrush, xpos2(k * bw), ypos2(cnt[k]),
+                    xpos2((k + 1) * bw) - xpos2(k * bw), ypos2(0) - ypos2(cnt[k]));
+            }
+
+            System.Drawing.Brush textBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+            System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)((double)(ph) * 0.03), System.Drawing.GraphicsUnit.Pixel);
+            string str = name + "   MAP = " + map.ToString("F3") + "   range = " + mn.ToString("F3") + " - " + mx.ToString("F3");
+            g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
+
+            this.pictureBox1.Image = this.pictureBox1.Image;
+            buttonMEFunc.Enabled = (Module1.abt == 1 && Module1.abu == 1 && Module1.abv == 1);
+            return map;
+        }
+
+        unsafe private void buttonA_Click(object sender, EventArgs e)
+        {
+            Module1.abt = 1;
+            Module1.aca = DrawPosterior(mcmc.aChain, "a");
+        }
+
+        unsafe private void buttonB_Click(object sender, EventArgs e)
+        {
+            Module1.abu = 1;
+            Module1.abz = DrawPosterior(mcmc.bChain, "b");
+        }
+
+        unsafe private void buttonC_Click(object sender, EventArgs e)
+        {
+            Module1.abv = 1;
+            Module1.aby = DrawPosterior(mcmc.cChain, "c");
+        }
+
+        unsafe private void buttonSgm_Click(object sender, EventArgs e)
+        {
+            Module1.abw = 1;
+            DrawPosterior(mcmc.sigmaChain, "Sigma");
+        }
     }
 }

@@ -151,6 +151,83 @@ namespace me_anal_mcmc
             this.Close(); 
         }
 
+        private void buttonGO_Click(object sender, EventArgs e)
+        {
+            this.openFileDialog1.Filter = "Text (*.txt)|*.txt|All files (*.*)|*.*";
+            this.saveFileDialog1.Title = "File name ?";
+
+            if (this.openFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel
+                && this.saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
+            {
+                RunMcmc(this.openFileDialog1.FileName, this.saveFileDialog1.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Reads x and y from the first two fields of each line of dataName, runs the MCMC on
+        /// them, writes the chains to resultName and opens DrawResults. A line without two numbers
+        /// is skipped; with no point left nothing runs, as Init reads xData[0].
+        /// </summary>
+        unsafe public void RunMcmc(string dataName, string resultName)
+        {
+            System.Collections.Generic.List<double> xs = new System.Collections.Generic.List<double>();
+            System.Collections.Generic.List<double> ys = new System.Collections.Generic.List<double>();
+            double x, y;
+            int i;
+
+            foreach (string line in File.ReadAllLines(dataName))
+            {
+                if (double.TryParse(SeekStr(line, 0), out x) && double.TryParse(SeekStr(line, 1), out y))
+                {
+                    xs.Add(x); ys.Add(y);
+                }
+            }
+            if (xs.Count == 0)
+            {
+                MessageBox.Show(dataName + " has no x, y data.");
+                return;
+            }
+
+            if (fout != null) fout.Close();
+            fout = new StreamWriter(resultName);
+
+            Module1.acp = xs.Count;
+            Module1.aco = (double*)Module1.nsl((uint)(Module1.acp * sizeof(double)));
+            Module1.acn = (double*)Module1.nsl((uint)(Module1.acp * sizeof(double)));
+            Module1.acl = xs[0];
+            for (i = 0; i < Module1.acp; i++)
+            {
+                Module1.aco[i] = xs[i];
+                Module1.acn[i] = ys[i];
+                if (Module1.acl < xs[i]) Module1.acl = xs[i];
+            }
+
+            // Marsaglia's seeds for KISS, so every run of the same data gives the same chains.
+            MyRNKISS.KissRandomState* rng
+                = (MyRNKISS.KissRandomState*)Module1.nsl((uint)sizeof(MyRNKISS.KissRandomState));
+            rng->z = 362436069; rng->w = 521288629; rng->jsr = 123456789; rng->jcong = 380116160;
+
+            McmcSampler mcmc = new McmcSampler();
+            mcmc.rng = rng;
+            mcmc.Init(Module1.acp, Module1.aco, Module1.acn, 1, 0.1, 1, 0.05, 0, 1, 1, 0.05);
+            mcmc.RunChain();
+
+            fout.WriteLine(dataName);
+            fout.WriteLine("NSimu = " + mcmc.NSimu.ToString());
+            fout.WriteLine("accpt_a = " + mcmc.accpt_a.ToString() + "   accpt_b = " + mcmc.accpt_b.ToString()
+                + "   accpt_c = " + mcmc.accpt_c.ToString() + "   accpt_sgm = " + mcmc.accpt_sgm.ToString());
+            for (i = 0; i < mcmc.NSimu; i++)
+            {
+                fout.WriteLine(i.ToString() + "," + mcmc.aChain[i].ToString() + "," + mcmc.bChain[i].ToString()
+                    + "," + mcmc.cChain[i].ToString() + "," + mcmc.sigmaChain[i].ToString());
+            }
+
+            cf = new DrawResults();
+            cf.mcmc = mcmc;
+            cf.fout = fout;
+            cf.Show();
+        }
+
         /// <summary>
         /// This is the same 0..1 axis mapping as xpos1 and ypos1 in DrawResults.
         /// </summary>

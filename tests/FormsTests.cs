@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace me_anal_mcmc.Tests
+{
+    public unsafe class FormsTests
+    {
+        // What GO does once its two dialogs are answered.
+        static DrawResults Go(string[] lines, out string results)
+        {
+            string data = Path.GetTempFileName();
+            results = Path.GetTempFileName();
+            File.WriteAllLines(data, lines);
+            new Form1().RunMcmc(data, results);
+            return Application.OpenForms.OfType<DrawResults>().Last();
+        }
+
+        [Fact]
+        public void GoReadsPointsWritesResultsAndOpensDrawResults()
+        {
+            string results;
+            DrawResults cf = Go(new[] { "x y", "100,20", "", "7", "300\t40", "250 30" }, out results);
+
+            Assert.Equal(3, Module1.acp);
+            Assert.Equal(new double[] { 100, 300, 250 }, new[] { Module1.aco[0], Module1.aco[1], Module1.aco[2] });
+            Assert.Equal(new double[] { 20, 40, 30 }, new[] { Module1.acn[0], Module1.acn[1], Module1.acn[2] });
+            Assert.Equal(300, Module1.acl);
+
+            Mcmc.McmcSampler mcmc = cf.mcmc;
+            cf.fout.Close();
+            string[] lines = File.ReadAllLines(results);
+            Assert.EndsWith(".tmp", lines[0]);
+            Assert.Equal("NSimu = 10000", lines[1]);
+            Assert.Equal("accpt_a = " + mcmc.accpt_a + "   accpt_b = " + mcmc.accpt_b
+                + "   accpt_c = " + mcmc.accpt_c + "   accpt_sgm = " + mcmc.accpt_sgm, lines[2]);
+            Assert.Equal(3 + 10000, lines.Length);
+            Assert.Equal("0,1,1,0,1", lines[3]);
+            Assert.Equal("9999," + mcmc.aChain[9999] + "," + mcmc.bChain[9999] + "," + mcmc.cChain[9999]
+                + "," + mcmc.sigmaChain[9999], lines[lines.Length - 1]);
+            cf.Close();
+        }
+
+        [Fact]
+        public void PosteriorButtonsSetMapAndEnableMEFunction()
+        {
+            string results;
+            DrawResults cf = Go(new[] { "100 21", "400 35", "900 58", "1500 74", "2000 90" }, out results);
+            Func<string, Button> button = name => (Button)cf.Controls[name];
+            Action<string, double> inChain = (name, v) =>
+            {
+                double* chain = name == "a" ? cf.mcmc.aChain : name == "b" ? cf.mcmc.bChain : cf.mcmc.cChain;
+                double mn = chain[0], mx = chain[0];
+                for (int i = 1; i < cf.mcmc.NSimu; i++) { mn = Math.Min(mn, chain[i]); mx = Math.Max(mx, chain[i]); }
+                Assert.InRange(v, mn, mx);
+            };
+
+            button("buttonA").PerformClick();
+            button("buttonB").PerformClick();
+            Assert.False(button("buttonMEFunc").Enabled);
+            button("buttonC").PerformClick();
+            Assert.True(button("buttonMEFunc").Enabled);
+            inChain("a", Module1.aca);
+            inChain("b", Module1.abz);
+            inChain("c", Module1.aby);
+            double[] map = { Module1.aca, Module1.abz, Module1.aby };
+            button("buttonSgm").PerformClick();
+            Assert.Equal(map, new[] { Module1.aca, Module1.abz, Module1.aby });
+
+            button("buttonMEFunc").PerformClick();
+            System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)((PictureBox)cf.Controls["pictureBox1"]).Image;
+            bool drawn = false;
+            for (int x = 0; x < bmp.Width && !drawn; x += 2)
+                for (int y = 0; y < bmp.Height && !drawn; y += 2)
+                    drawn = bmp.GetPixel(x, y).ToArgb() != System.Drawing.Color.White.ToArgb();
+            cf.fout.Close();
+            Assert.Equal("MAP_a = " + map[0].ToString("F3") + "   MAP_b = " + map[1].ToString("F3")
+                + "   MAP_c = " + map[2].ToString("F3"), File.ReadAllLines(results).Last());
+            Assert.True(drawn);
+            cf.Close();
+        }
+    }
+}
