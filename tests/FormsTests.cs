@@ -9,10 +9,8 @@ namespace me_anal_mcmc.Tests
     public unsafe class FormsTests
     {
         // What GO does once its two dialogs are answered.
-        static DrawResults Go(string[] lines, out string results)
+        static DrawResults Go(string data, string results, params string[] lines)
         {
-            string data = Path.GetTempFileName();
-            results = Path.GetTempFileName();
             File.WriteAllLines(data, lines);
             new Form1().RunMcmc(data, results);
             return Application.OpenForms.OfType<DrawResults>().Last();
@@ -21,8 +19,8 @@ namespace me_anal_mcmc.Tests
         [Fact]
         public void GoReadsPointsWritesResultsAndOpensDrawResults()
         {
-            string results;
-            DrawResults cf = Go(new[] { "x y", "100,20", "", "7", "300\t40", "250 30" }, out results);
+            string data = Path.GetTempFileName(), results = Path.GetTempFileName();
+            DrawResults cf = Go(data, results, "x y", "100,20", "", "7", "300\t40", "250 30");
 
             Assert.Equal(3, Module1.acp);
             Assert.Equal(new double[] { 100, 300, 250 }, new[] { Module1.aco[0], Module1.aco[1], Module1.aco[2] });
@@ -32,7 +30,7 @@ namespace me_anal_mcmc.Tests
             Mcmc.McmcSampler mcmc = cf.mcmc;
             cf.fout.Close();
             string[] lines = File.ReadAllLines(results);
-            Assert.EndsWith(".tmp", lines[0]);
+            Assert.Equal(data, lines[0]);
             Assert.Equal("NSimu = 10000", lines[1]);
             Assert.Equal("accpt_a = " + mcmc.accpt_a + "   accpt_b = " + mcmc.accpt_b
                 + "   accpt_c = " + mcmc.accpt_c + "   accpt_sgm = " + mcmc.accpt_sgm, lines[2]);
@@ -46,8 +44,8 @@ namespace me_anal_mcmc.Tests
         [Fact]
         public void PosteriorButtonsSetMapAndEnableMEFunction()
         {
-            string results;
-            DrawResults cf = Go(new[] { "100 21", "400 35", "900 58", "1500 74", "2000 90" }, out results);
+            string results = Path.GetTempFileName();
+            DrawResults cf = Go(Path.GetTempFileName(), results, "100 21", "400 35", "900 58", "1500 74", "2000 90");
             Func<string, Button> button = name => (Button)cf.Controls[name];
             Action<string, double> inChain = (name, v) =>
             {

@@ -245,7 +245,11 @@ namespace me_anal_mcmc
         {
             return (int)(y0 - (y0 - y1) * v);
         }
-        unsafe private void buttonMEFunc_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Clears the plot to white and draws the axes with pen; the ME function and the
+        /// posterior plots draw on what it returns.
+        /// </summary>
+        System.Drawing.Graphics DrawAxes(System.Drawing.Pen pen)
         {
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pictureBox1.Image);
             System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
@@ -257,9 +261,15 @@ namespace me_anal_mcmc
             x0 = (int)((double)(pw) * 0.05); x1 = (int)((double)(pw) * 0.95);
             y0 = (int)((double)(ph) * 0.85); y1 = (int)((double)(ph) * 0.1);
 
-            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
             g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(1), ypos1(0));
             g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(0), ypos1(1));
+            return g;
+        }
+
+        unsafe private void buttonMEFunc_Click(object sender, EventArgs e)
+        {
+            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
+            System.Drawing.Graphics g = DrawAxes(pen);
             int i;
             double mpt = 0, x, u; int n, t1;
             double by;
@@ -357,16 +367,7 @@ namespace me_anal_mcmc
         /// </summary>
         unsafe private double DrawPosterior(double* chain, string name)
         {
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pictureBox1.Image);
-            System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
-            g.FillRectangle(brush, 0, 0, pw, ph);
-
-            x0 = (int)((double)(pw) * 0.05); x1 = (int)((double)(pw) * 0.95);
-            y0 = (int)((double)(ph) * 0.85); y1 = (int)((double)(ph) * 0.1);
-
-            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
-            g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(1), ypos1(0));
-            g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(0), ypos1(1));
+            System.Drawing.Graphics g = DrawAxes(new System.Drawing.Pen(System.Drawing.Color.Black, 3));
 
             int i, k, nb = 50, kmax = 0;
             int[] cnt = new int[nb];
