@@ -16,6 +16,13 @@ namespace me_anal_mcmc.Tests
             return Application.OpenForms.OfType<DrawResults>().Last();
         }
 
+        static void InChain(double v, double* chain, int n)
+        {
+            double mn = chain[0], mx = chain[0];
+            for (int i = 1; i < n; i++) { mn = Math.Min(mn, chain[i]); mx = Math.Max(mx, chain[i]); }
+            Assert.InRange(v, mn, mx);
+        }
+
         [Fact]
         public void GoReadsPointsWritesResultsAndOpensDrawResults()
         {
@@ -47,22 +54,15 @@ namespace me_anal_mcmc.Tests
             string results = Path.GetTempFileName();
             DrawResults cf = Go(Path.GetTempFileName(), results, "100 21", "400 35", "900 58", "1500 74", "2000 90");
             Func<string, Button> button = name => (Button)cf.Controls[name];
-            Action<string, double> inChain = (name, v) =>
-            {
-                double* chain = name == "a" ? cf.mcmc.aChain : name == "b" ? cf.mcmc.bChain : cf.mcmc.cChain;
-                double mn = chain[0], mx = chain[0];
-                for (int i = 1; i < cf.mcmc.NSimu; i++) { mn = Math.Min(mn, chain[i]); mx = Math.Max(mx, chain[i]); }
-                Assert.InRange(v, mn, mx);
-            };
 
             button("buttonA").PerformClick();
             button("buttonB").PerformClick();
             Assert.False(button("buttonMEFunc").Enabled);
             button("buttonC").PerformClick();
             Assert.True(button("buttonMEFunc").Enabled);
-            inChain("a", Module1.aca);
-            inChain("b", Module1.abz);
-            inChain("c", Module1.aby);
+            InChain(Module1.aca, cf.mcmc.aChain, cf.mcmc.NSimu);
+            InChain(Module1.abz, cf.mcmc.bChain, cf.mcmc.NSimu);
+            InChain(Module1.aby, cf.mcmc.cChain, cf.mcmc.NSimu);
             double[] map = { Module1.aca, Module1.abz, Module1.aby };
             button("buttonSgm").PerformClick();
             Assert.Equal(map, new[] { Module1.aca, Module1.abz, Module1.aby });
