@@ -46,6 +46,18 @@ namespace me_anal_mcmc.Tests
             Assert.Equal("9999," + mcmc.aChain[9999] + "," + mcmc.bChain[9999] + "," + mcmc.cChain[9999]
                 + "," + mcmc.sigmaChain[9999], lines[lines.Length - 1]);
             cf.Close();
+
+            // GO again from the same Form1 closes the first results file; no window may still write to it.
+            Form1 form = new Form1();
+            form.RunMcmc(data, results);
+            form.RunMcmc(data, Path.GetTempFileName());
+            foreach (DrawResults open in Application.OpenForms.OfType<DrawResults>().ToList())
+            {
+                foreach (string name in new[] { "buttonA", "buttonB", "buttonC", "buttonMEFunc" })
+                    ((Button)open.Controls[name]).PerformClick();
+                open.fout.Close();
+                open.Close();
+            }
         }
 
         [Fact]

@@ -247,13 +247,14 @@ namespace me_anal_mcmc
         }
         /// <summary>
         /// Clears the plot to white and draws the axes with pen; the ME function and the
-        /// posterior plots draw on what it returns.
+        /// posterior plots draw on what it returns and dispose of it.
         /// </summary>
         System.Drawing.Graphics DrawAxes(System.Drawing.Pen pen)
         {
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(pictureBox1.Image);
             System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
             g.FillRectangle(brush, 0, 0, pw, ph);
+            brush.Dispose();
 
             // The axes span 5% to 95% of the width and 85% (bottom) to 10% (top) of the height,
             // and xpos1 and ypos1 map 0..1 onto them. For example, pw=1000 gives x0=50, x1=950,
@@ -324,6 +325,7 @@ namespace me_anal_mcmc
             cc = Module1.aby;
             str = "a = " + aa.ToString("F3") + "   b = " + bb.ToString("F3") + "   c = " + cc.ToString("F3");
             g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
+            fnt.Dispose(); textBrush.Dispose(); pen1.Dispose(); pen.Dispose(); g.Dispose();
             // fout must be opened by the caller before this button is used.
             fout.WriteLine();
             ee = Module1.aby;
@@ -344,7 +346,7 @@ namespace me_anal_mcmc
             // Any result other than Cancel saves the bitmap to the chosen name.
             if (this.saveFileDialog1.ShowDialog() != System.Windows.Forms.DialogResult.Cancel)
             {
-                this.pictureBox1.Image.Save(this.saveFileDialog1.FileName);
+                this.pictureBox1.Image.Save(this.saveFileDialog1.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
                 MessageBox.Show(this.saveFileDialog1.FileName + " was saved.");
             }
 
@@ -367,7 +369,8 @@ namespace me_anal_mcmc
         /// </summary>
         unsafe private double DrawPosterior(double* chain, string name)
         {
-            System.Drawing.Graphics g = DrawAxes(new System.Drawing.Pen(System.Drawing.Color.Black, 3));
+            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
+            System.Drawing.Graphics g = DrawAxes(pen);
 
             int i, k, nb = 50, kmax = 0;
             int[] cnt = new int[nb];
@@ -404,6 +407,7 @@ namespace me_anal_mcmc
             System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)((double)(ph) * 0.03), System.Drawing.GraphicsUnit.Pixel);
             string str = name + "   MAP = " + map.ToString("F3") + "   range = " + mn.ToString("F3") + " - " + mx.ToString("F3");
             g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
+            fnt.Dispose(); textBrush.Dispose(); barBrush.Dispose(); pen.Dispose(); g.Dispose();
 
             this.pictureBox1.Image = this.pictureBox1.Image;
             buttonMEFunc.Enabled = (Module1.abt == 1 && Module1.abu == 1 && Module1.abv == 1);

@@ -188,6 +188,8 @@ namespace me_anal_mcmc
                 return;
             }
 
+            // The earlier results window goes with the results file it writes to.
+            if (cf != null) cf.Close();
             if (fout != null) fout.Close();
             fout = new StreamWriter(resultName);
 
