@@ -29,10 +29,10 @@ namespace me_anal_mcmc.Tests
             string data = Path.GetTempFileName(), results = Path.GetTempFileName();
             DrawResults cf = Go(data, results, "x y", "100,20", "", "7", "300\t40", "250 30");
 
-            Assert.Equal(3, Module1.acp);
-            Assert.Equal(new double[] { 100, 300, 250 }, new[] { Module1.aco[0], Module1.aco[1], Module1.aco[2] });
-            Assert.Equal(new double[] { 20, 40, 30 }, new[] { Module1.acn[0], Module1.acn[1], Module1.acn[2] });
-            Assert.Equal(300, Module1.acl);
+            Assert.Equal(3, Module1.SampleCount);
+            Assert.Equal(new double[] { 100, 300, 250 }, new[] { Module1.xData[0], Module1.xData[1], Module1.xData[2] });
+            Assert.Equal(new double[] { 20, 40, 30 }, new[] { Module1.yData[0], Module1.yData[1], Module1.yData[2] });
+            Assert.Equal(300, Module1.max_x);
 
             Mcmc.McmcSampler mcmc = cf.mcmc;
             cf.fout.Close();
@@ -72,12 +72,12 @@ namespace me_anal_mcmc.Tests
             Assert.False(button("buttonMEFunc").Enabled);
             button("buttonC").PerformClick();
             Assert.True(button("buttonMEFunc").Enabled);
-            InChain(Module1.aca, cf.mcmc.aChain, cf.mcmc.NSimu);
-            InChain(Module1.abz, cf.mcmc.bChain, cf.mcmc.NSimu);
-            InChain(Module1.aby, cf.mcmc.cChain, cf.mcmc.NSimu);
-            double[] map = { Module1.aca, Module1.abz, Module1.aby };
+            InChain(Module1.MAP_a, cf.mcmc.aChain, cf.mcmc.NSimu);
+            InChain(Module1.MAP_b, cf.mcmc.bChain, cf.mcmc.NSimu);
+            InChain(Module1.MAP_c, cf.mcmc.cChain, cf.mcmc.NSimu);
+            double[] map = { Module1.MAP_a, Module1.MAP_b, Module1.MAP_c };
             button("buttonSgm").PerformClick();
-            Assert.Equal(map, new[] { Module1.aca, Module1.abz, Module1.aby });
+            Assert.Equal(map, new[] { Module1.MAP_a, Module1.MAP_b, Module1.MAP_c });
 
             button("buttonMEFunc").PerformClick();
             System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)((PictureBox)cf.Controls["pictureBox1"]).Image;

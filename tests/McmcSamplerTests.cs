@@ -12,14 +12,14 @@ namespace me_anal_mcmc.Tests
     {
         static KissRandomState* Seeded()
         {
-            KissRandomState* rng = (KissRandomState*)Module1.nsl((uint)sizeof(KissRandomState));
+            KissRandomState* rng = (KissRandomState*)Module1.Allocate((uint)sizeof(KissRandomState));
             rng->z = 362436069; rng->w = 521288629; rng->jsr = 123456789; rng->jcong = 380116160;
             return rng;
         }
 
         static double* Copy(double[] v)
         {
-            double* p = (double*)Module1.nsl((uint)(v.Length * sizeof(double)));
+            double* p = (double*)Module1.Allocate((uint)(v.Length * sizeof(double)));
             for (int i = 0; i < v.Length; i++) p[i] = v[i];
             return p;
         }
@@ -50,7 +50,7 @@ namespace me_anal_mcmc.Tests
         {
             double[] x = { 100, 300, 500, 800, 1200, 1600, 2000 };
             double[] y = new double[x.Length];
-            for (int i = 0; i < x.Length; i++) y[i] = Module1.dyv(x[i], 2, 0.5, 50) * (i % 2 == 0 ? 1.02 : 0.98);
+            for (int i = 0; i < x.Length; i++) y[i] = Module1.MEFunction(x[i], 2, 0.5, 50) * (i % 2 == 0 ? 1.02 : 0.98);
             McmcSampler mcmc = Sampler(x, y);
 
             mcmc.RunChain();
@@ -78,10 +78,10 @@ namespace me_anal_mcmc.Tests
             double u, sum = 0, sumG = 0, sumG2 = 0, g;
             for (int i = 0; i < n; i++)
             {
-                u = Module1.gca(rng);
+                u = Module1.UniformRandom(rng);
                 Assert.True(u > 0 && u < 1);
                 sum += u;
-                g = Module1.gcc(rng, 3, 2);
+                g = Module1.NormalRandom(rng, 3, 2);
                 sumG += g; sumG2 += g * g;
             }
             Assert.InRange(sum / n, 0.495, 0.505);

@@ -42,10 +42,10 @@ namespace Mcmc{
             SampleCount = vN;
 
             xData = vx; yData = vy;
-            aChain = (double*) Module1.nsl((uint)(NSimu * sizeof(double)));
-            bChain = (double*) Module1.nsl((uint)(NSimu * sizeof(double)));
-            cChain = (double*) Module1.nsl((uint)(NSimu * sizeof(double)));
-            sigmaChain = (double*) Module1.nsl((uint)(NSimu * sizeof(double)));
+            aChain = (double*) Module1.Allocate((uint)(NSimu * sizeof(double)));
+            bChain = (double*) Module1.Allocate((uint)(NSimu * sizeof(double)));
+            cChain = (double*) Module1.Allocate((uint)(NSimu * sizeof(double)));
+            sigmaChain = (double*) Module1.Allocate((uint)(NSimu * sizeof(double)));
             aChain[0] = a0; aProposalSigma = vaSgm;
             bChain[0] = b0; bProposalSigma = vbSgm;
             cChain[0] = c0; cProposalSigma = vcSgm;
@@ -115,18 +115,18 @@ namespace Mcmc{
                 cc = cChain[i];
                 ss = sigmaChain[i];
 
-                    prp = Module1.gcc(rng, aa, aProposalSigma);
+                    prp = Module1.NormalRandom(rng, aa, aProposalSigma);
 
                     // A non-positive proposal is rejected without evaluating the kernel, and the
                     // chain repeats the current value, which keeps log(a) defined.
                     if (prp > 0)
                     {
-                        // The proposal is accepted when Module1.gca(rng) falls below exp of the
-                        // kernel difference. Any alpha ≥ 1 is accepted whenever that draw is below
-                        // 1.
+                        // The proposal is accepted when Module1.UniformRandom(rng) falls below exp
+                        // of the kernel difference. Any alpha ≥ 1 is accepted whenever that draw
+                        // is below 1.
                         lss = log_kernel(prp, bb, cc, ss) - log_kernel(aa, bb, cc, ss);
                         alpha = Math.Exp(lss);
-                        if (Module1.gca(rng) < alpha)
+                        if (Module1.UniformRandom(rng) < alpha)
                         {
                             aa1 = prp;
                             accpt_a++;
@@ -145,14 +145,14 @@ namespace Mcmc{
                 aChain[i + 1] = aa1;
 
 
-                    prp = Module1.gcc(rng, bb, bProposalSigma);
+                    prp = Module1.NormalRandom(rng, bb, bProposalSigma);
 
                     if (prp > 0)
                     {
                         // This uses aa1, the a just written, not aa.
                         lss = log_kernel(aa1, prp, cc, ss) - log_kernel(aa1, bb, cc, ss);
                         alpha = Math.Exp(lss);
-                        if (Module1.gca(rng) < alpha)
+                        if (Module1.UniformRandom(rng) < alpha)
                         {
                             bb1 = prp;
                             accpt_b++;
@@ -170,14 +170,14 @@ namespace Mcmc{
 
                 bChain[i + 1] = bb1;
 
-                prp = Module1.gcc(rng,cc,cProposalSigma);
+                prp = Module1.NormalRandom(rng,cc,cProposalSigma);
 
                 // c must stay below the smallest x so that every log(x−c) is defined.
                 if (prp < min_x)
                 {
                     lss = log_kernel(aa1, bb1, prp, ss) - log_kernel(aa1, bb1, cc, ss);
                     alpha = Math.Exp(lss);
-                    if (Module1.gca(rng) < alpha)
+                    if (Module1.UniformRandom(rng) < alpha)
                     {
                         cc1 = prp;
                         accpt_c++;
@@ -196,7 +196,7 @@ namespace Mcmc{
 
                 cChain[i + 1] = cc1;
 
-                prp = Module1.gcc(rng, ss, sigmaProposalSigma);
+                prp = Module1.NormalRandom(rng, ss, sigmaProposalSigma);
                 if (prp > 0)
                 {
                     // This adds the −n·log(sigma) term that log_kernel omits. For example, n=10,
@@ -204,7 +204,7 @@ namespace Mcmc{
                     alpha = Math.Log(prp) * (-SampleCount) - Math.Log(ss) * (-SampleCount);
                     lss = log_kernel(aa1, bb1, cc1, prp) - log_kernel(aa1, bb1, cc1, ss) + alpha;
                     alpha = Math.Exp(lss);
-                    if (Module1.gca(rng) < alpha)
+                    if (Module1.UniformRandom(rng) < alpha)
                     {
                         ss1 = prp;
                         accpt_sgm++;

@@ -220,9 +220,9 @@ namespace me_anal_mcmc
             g.FillRectangle(brush, 0, 0, pw, ph);
             Application.DoEvents();
 
-            Module1.abt = 0;
-            Module1.abu = 0;
-            Module1.abv = 0; Module1.abw = 0;
+            Module1.aShown = 0;
+            Module1.bShown = 0;
+            Module1.cShown = 0; Module1.sigmaShown = 0;
 
 
             buttonMEFunc.Enabled = false;
@@ -274,23 +274,23 @@ namespace me_anal_mcmc
             int i;
             double mpt = 0, x, u; int n, t1;
             double by;
-            // mpt is the largest Module1.acn value, never below 0, and it scales point heights
+            // mpt is the largest Module1.yData value, never below 0, and it scales point heights
             // into 0..1.
-            for (i = 0; i < Module1.acp; i++)
+            for (i = 0; i < Module1.SampleCount; i++)
             {
-                by =  Module1.acn[i];
+                by =  Module1.yData[i];
                 if (mpt < by) mpt = by;
             }
             // The circle radius n is the pixel height of 1% of the y axis. Subtracting n centres
             // each circle on its point.
             n = ypos1(0) - ypos1(0.01);
             System.Drawing.Pen pen1 = new System.Drawing.Pen(System.Drawing.Color.Blue, 2);
-            for (i = 0; i < Module1.acp; i++)
+            for (i = 0; i < Module1.SampleCount; i++)
             {
                 g.DrawEllipse(
                         pen1,
-                        xpos1((Module1.aco[i]) / Module1.acl) - n,
-                        ypos1((Module1.acn[i]) / mpt) - n,
+                        xpos1((Module1.xData[i]) / Module1.max_x) - n,
+                        ypos1((Module1.yData[i]) / mpt) - n,
                         n * 2, n * 2);
 
 
@@ -311,8 +311,8 @@ namespace me_anal_mcmc
                 t1 = i + 10;
                 u = t1; x = i;
                 g.DrawLine(pen,
-                  xpos1(x / Module1.acl), ypos1((Module1.dyv(x, Module1.aca, Module1.abz, Module1.aby)) / mpt),
-                  xpos1(u / Module1.acl), ypos1((Module1.dyv(u, Module1.aca, Module1.abz, Module1.aby)) / mpt)
+                  xpos1(x / Module1.max_x), ypos1((Module1.MEFunction(x, Module1.MAP_a, Module1.MAP_b, Module1.MAP_c)) / mpt),
+                  xpos1(u / Module1.max_x), ypos1((Module1.MEFunction(u, Module1.MAP_a, Module1.MAP_b, Module1.MAP_c)) / mpt)
                 );
             }
 
@@ -320,17 +320,17 @@ namespace me_anal_mcmc
             // The font height is 3% of the plot height.
             System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)((double)(ph) * 0.03), System.Drawing.GraphicsUnit.Pixel);
             string str; double aa,bb,cc,dd,ee;
-            aa = Module1.aca;
-            bb = Module1.abz;
-            cc = Module1.aby;
+            aa = Module1.MAP_a;
+            bb = Module1.MAP_b;
+            cc = Module1.MAP_c;
             str = "a = " + aa.ToString("F3") + "   b = " + bb.ToString("F3") + "   c = " + cc.ToString("F3");
             g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
             fnt.Dispose(); textBrush.Dispose(); pen1.Dispose(); pen.Dispose(); g.Dispose();
             // fout must be opened by the caller before this button is used.
             fout.WriteLine();
-            ee = Module1.aby;
-            dd = Module1.abz;
-            cc = Module1.aca;
+            ee = Module1.MAP_c;
+            dd = Module1.MAP_b;
+            cc = Module1.MAP_a;
             // The file uses the same a, b, c order and values as the chart label above.
             fout.WriteLine("MAP_a = " + cc.ToString("F3") + "   MAP_b = " + dd.ToString("F3") + "   MAP_c = " + ee.ToString("F3"));
 
@@ -410,31 +410,31 @@ namespace me_anal_mcmc
             fnt.Dispose(); textBrush.Dispose(); barBrush.Dispose(); pen.Dispose(); g.Dispose();
 
             this.pictureBox1.Image = this.pictureBox1.Image;
-            buttonMEFunc.Enabled = (Module1.abt == 1 && Module1.abu == 1 && Module1.abv == 1);
+            buttonMEFunc.Enabled = (Module1.aShown == 1 && Module1.bShown == 1 && Module1.cShown == 1);
             return map;
         }
 
         unsafe private void buttonA_Click(object sender, EventArgs e)
         {
-            Module1.abt = 1;
-            Module1.aca = DrawPosterior(mcmc.aChain, "a");
+            Module1.aShown = 1;
+            Module1.MAP_a = DrawPosterior(mcmc.aChain, "a");
         }
 
         unsafe private void buttonB_Click(object sender, EventArgs e)
         {
-            Module1.abu = 1;
-            Module1.abz = DrawPosterior(mcmc.bChain, "b");
+            Module1.bShown = 1;
+            Module1.MAP_b = DrawPosterior(mcmc.bChain, "b");
         }
 
         unsafe private void buttonC_Click(object sender, EventArgs e)
         {
-            Module1.abv = 1;
-            Module1.aby = DrawPosterior(mcmc.cChain, "c");
+            Module1.cShown = 1;
+            Module1.MAP_c = DrawPosterior(mcmc.cChain, "c");
         }
 
         unsafe private void buttonSgm_Click(object sender, EventArgs e)
         {
-            Module1.abw = 1;
+            Module1.sigmaShown = 1;
             DrawPosterior(mcmc.sigmaChain, "Sigma");
         }
     }

@@ -193,25 +193,25 @@ namespace me_anal_mcmc
             if (fout != null) fout.Close();
             fout = new StreamWriter(resultName);
 
-            Module1.acp = xs.Count;
-            Module1.aco = (double*)Module1.nsl((uint)(Module1.acp * sizeof(double)));
-            Module1.acn = (double*)Module1.nsl((uint)(Module1.acp * sizeof(double)));
-            Module1.acl = xs[0];
-            for (i = 0; i < Module1.acp; i++)
+            Module1.SampleCount = xs.Count;
+            Module1.xData = (double*)Module1.Allocate((uint)(Module1.SampleCount * sizeof(double)));
+            Module1.yData = (double*)Module1.Allocate((uint)(Module1.SampleCount * sizeof(double)));
+            Module1.max_x = xs[0];
+            for (i = 0; i < Module1.SampleCount; i++)
             {
-                Module1.aco[i] = xs[i];
-                Module1.acn[i] = ys[i];
-                if (Module1.acl < xs[i]) Module1.acl = xs[i];
+                Module1.xData[i] = xs[i];
+                Module1.yData[i] = ys[i];
+                if (Module1.max_x < xs[i]) Module1.max_x = xs[i];
             }
 
             // Marsaglia's seeds for KISS, so every run of the same data gives the same chains.
             MyRNKISS.KissRandomState* rng
-                = (MyRNKISS.KissRandomState*)Module1.nsl((uint)sizeof(MyRNKISS.KissRandomState));
+                = (MyRNKISS.KissRandomState*)Module1.Allocate((uint)sizeof(MyRNKISS.KissRandomState));
             rng->z = 362436069; rng->w = 521288629; rng->jsr = 123456789; rng->jcong = 380116160;
 
             McmcSampler mcmc = new McmcSampler();
             mcmc.rng = rng;
-            mcmc.Init(Module1.acp, Module1.aco, Module1.acn, 1, 0.1, 1, 0.05, 0, 1, 1, 0.05);
+            mcmc.Init(Module1.SampleCount, Module1.xData, Module1.yData, 1, 0.1, 1, 0.05, 0, 1, 1, 0.05);
             mcmc.RunChain();
 
             fout.WriteLine(dataName);

@@ -4,22 +4,22 @@ using System.Runtime.InteropServices;
 namespace me_anal_mcmc
 {
     /// <summary>
-    /// What the forms and McmcSampler share: the data points (acp, aco, acn, acl), the MAP values
-    /// of a, b and c (aca, abz, aby), the flags of the a, b, c and Sigma plots (abt, abu, abv, abw),
-    /// unmanaged memory (nsl), KISS random numbers (gca, gcc) and the ME function (dyv).
+    /// What the forms and McmcSampler share: the data points, the MAP values of a, b and c, the
+    /// flags of the a, b, c and Sigma plots, unmanaged memory, KISS random numbers and the ME
+    /// function.
     /// </summary>
     public static class Module1
     {
-        public static int acp;
-        public static unsafe double* aco, acn;
-        public static double acl;
-        public static double aca, abz, aby;
-        public static int abt, abu, abv, abw;
+        public static int SampleCount;
+        public static unsafe double* xData, yData;
+        public static double max_x;
+        public static double MAP_a, MAP_b, MAP_c;
+        public static int aShown, bShown, cShown, sigmaShown;
 
         /// <summary>
         /// The memory is never freed, so it lives while the program runs.
         /// </summary>
-        unsafe public static void* nsl(uint bytes)
+        unsafe public static void* Allocate(uint bytes)
         {
             return Marshal.AllocHGlobal((int)bytes).ToPointer();
         }
@@ -28,7 +28,7 @@ namespace me_anal_mcmc
         /// Makes one step of the KISS generator in *rng and returns a uniform double strictly
         /// between 0 and 1.
         /// </summary>
-        unsafe public static double gca(MyRNKISS.KissRandomState* rng)
+        unsafe public static double UniformRandom(MyRNKISS.KissRandomState* rng)
         {
             uint kiss;
             rng->z = 36969 * (rng->z & 65535) + (rng->z >> 16);
@@ -43,17 +43,18 @@ namespace me_anal_mcmc
         }
 
         /// <summary>
-        /// A normal draw with the given mean and sd, by the Box-Muller method from two gca draws.
+        /// A normal draw with the given mean and sd, by the Box-Muller method from two UniformRandom
+        /// draws.
         /// </summary>
-        unsafe public static double gcc(MyRNKISS.KissRandomState* rng, double mean, double sd)
+        unsafe public static double NormalRandom(MyRNKISS.KissRandomState* rng, double mean, double sd)
         {
-            return mean + sd * Math.Sqrt(-2.0 * Math.Log(gca(rng))) * Math.Cos(2.0 * Math.PI * gca(rng));
+            return mean + sd * Math.Sqrt(-2.0 * Math.Log(UniformRandom(rng))) * Math.Cos(2.0 * Math.PI * UniformRandom(rng));
         }
 
         /// <summary>
         /// The ME function a·(x−c)^b.
         /// </summary>
-        public static double dyv(double x, double a, double b, double c)
+        public static double MEFunction(double x, double a, double b, double c)
         {
             return a * Math.Pow(x - c, b);
         }
