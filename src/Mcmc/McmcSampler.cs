@@ -70,13 +70,10 @@ namespace Mcmc{
             int i;
             double ls = 0;
             double dt;
-            double aaa;
 
             for (i = 0; i < SampleCount; i++)
             {
-                aaa = Math.Log(xData[i]-c) * b;
-
-                dt = (Math.Log(yData[i]) - (Math.Log(a) + (aaa))) / sgm ;
+                dt = (Math.Log(yData[i]) - (Math.Log(a) + Math.Log(xData[i]-c) * b)) / sgm ;
               ls =  dt * dt + ls;
             }
             return ls * (-0.5);

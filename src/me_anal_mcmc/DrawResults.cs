@@ -184,11 +184,9 @@ namespace me_anal_mcmc
 
         int ypos(double y)
         {
-            double ytmp;
-            ytmp = (double)(this.ph);
             // This maps y=0 to 90% of the height and y=1 to 10%. For example, ph=500 gives 450 and
             // 50.
-            return (int)(ytmp * 0.9 - ytmp * y * 0.8);
+            return (int)(ph * 0.9 - ph * y * 0.8);
 
         }
 
@@ -259,8 +257,8 @@ namespace me_anal_mcmc
             // The axes span 5% to 95% of the width and 85% (bottom) to 10% (top) of the height,
             // and xpos1 and ypos1 map 0..1 onto them. For example, pw=1000 gives x0=50, x1=950,
             // and xpos1(0.5)=500.
-            x0 = (int)((double)(pw) * 0.05); x1 = (int)((double)(pw) * 0.95);
-            y0 = (int)((double)(ph) * 0.85); y1 = (int)((double)(ph) * 0.1);
+            x0 = (int)(pw * 0.05); x1 = (int)(pw * 0.95);
+            y0 = (int)(ph * 0.85); y1 = (int)(ph * 0.1);
 
             g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(1), ypos1(0));
             g.DrawLine(pen, xpos1(0), ypos1(0), xpos1(0), ypos1(1));
@@ -272,14 +270,12 @@ namespace me_anal_mcmc
             System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Black, 3);
             System.Drawing.Graphics g = DrawAxes(pen);
             int i;
-            double mpt = 0, x, u; int n, t1;
-            double by;
+            double mpt = 0; int n;
             // mpt is the largest Module1.yData value, never below 0, and it scales point heights
             // into 0..1.
             for (i = 0; i < Module1.SampleCount; i++)
             {
-                by =  Module1.yData[i];
-                if (mpt < by) mpt = by;
+                if (mpt < Module1.yData[i]) mpt = Module1.yData[i];
             }
             // The circle radius n is the pixel height of 1% of the y axis. Subtracting n centres
             // each circle on its point.
@@ -308,31 +304,21 @@ namespace me_anal_mcmc
             // does not depend on the data.
             for (i = 100; i < 2000; i += 10)
             {
-                t1 = i + 10;
-                u = t1; x = i;
                 g.DrawLine(pen,
-                  xpos1(x / Module1.max_x), ypos1((Module1.MEFunction(x, Module1.MAP_a, Module1.MAP_b, Module1.MAP_c)) / mpt),
-                  xpos1(u / Module1.max_x), ypos1((Module1.MEFunction(u, Module1.MAP_a, Module1.MAP_b, Module1.MAP_c)) / mpt)
+                  xpos1(i / Module1.max_x), ypos1((Module1.MEFunction(i, Module1.MAP_a, Module1.MAP_b, Module1.MAP_c)) / mpt),
+                  xpos1((i + 10) / Module1.max_x), ypos1((Module1.MEFunction(i + 10, Module1.MAP_a, Module1.MAP_b, Module1.MAP_c)) / mpt)
                 );
             }
 
             System.Drawing.Brush textBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
             // The font height is 3% of the plot height.
-            System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)((double)(ph) * 0.03), System.Drawing.GraphicsUnit.Pixel);
-            string str; double aa,bb,cc,dd,ee;
-            aa = Module1.MAP_a;
-            bb = Module1.MAP_b;
-            cc = Module1.MAP_c;
-            str = "a = " + aa.ToString("F3") + "   b = " + bb.ToString("F3") + "   c = " + cc.ToString("F3");
+            System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)(ph * 0.03), System.Drawing.GraphicsUnit.Pixel);
+            string str = "a = " + Module1.MAP_a.ToString("F3") + "   b = " + Module1.MAP_b.ToString("F3") + "   c = " + Module1.MAP_c.ToString("F3");
             g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
             fnt.Dispose(); textBrush.Dispose(); pen1.Dispose(); pen.Dispose(); g.Dispose();
             // fout must be opened by the caller before this button is used.
             fout.WriteLine();
-            ee = Module1.MAP_c;
-            dd = Module1.MAP_b;
-            cc = Module1.MAP_a;
-            // The file uses the same a, b, c order and values as the chart label above.
-            fout.WriteLine("MAP_a = " + cc.ToString("F3") + "   MAP_b = " + dd.ToString("F3") + "   MAP_c = " + ee.ToString("F3"));
+            fout.WriteLine("MAP_a = " + Module1.MAP_a.ToString("F3") + "   MAP_b = " + Module1.MAP_b.ToString("F3") + "   MAP_c = " + Module1.MAP_c.ToString("F3"));
 
 
 
@@ -394,7 +380,7 @@ namespace me_anal_mcmc
             }
             map = mn + (kmax + 0.5) * bw;
 
-            gw = (double)(x1 - x0) / (bw * nb);
+            gw = (x1 - x0) / (bw * nb);
             gh = (double)(y0 - y1) / cnt[kmax];
             System.Drawing.Brush barBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Blue);
             for (k = 0; k < nb; k++)
@@ -404,7 +390,7 @@ namespace me_anal_mcmc
             }
 
             System.Drawing.Brush textBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
-            System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)((double)(ph) * 0.03), System.Drawing.GraphicsUnit.Pixel);
+            System.Drawing.Font fnt = new System.Drawing.Font("ＭＳ ゴシック", (int)(ph * 0.03), System.Drawing.GraphicsUnit.Pixel);
             string str = name + "   MAP = " + map.ToString("F3") + "   range = " + mn.ToString("F3") + " - " + mx.ToString("F3");
             g.DrawString(str, fnt, textBrush, xpos1(0.1), ypos1(1.1));
             fnt.Dispose(); textBrush.Dispose(); barBrush.Dispose(); pen.Dispose(); g.Dispose();
