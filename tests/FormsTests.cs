@@ -41,10 +41,11 @@ namespace me_anal_mcmc.Tests
             Assert.Equal("NSimu = 10000", lines[1]);
             Assert.Equal("accpt_a = " + mcmc.accpt_a + "   accpt_b = " + mcmc.accpt_b
                 + "   accpt_c = " + mcmc.accpt_c + "   accpt_sgm = " + mcmc.accpt_sgm, lines[2]);
-            Assert.Equal(3 + 10000, lines.Length);
+            Assert.Equal(3 + mcmc.NSimu, lines.Length);
             Assert.Equal("0,1,1,0,1", lines[3]);
-            Assert.Equal("9999," + mcmc.aChain[9999] + "," + mcmc.bChain[9999] + "," + mcmc.cChain[9999]
-                + "," + mcmc.sigmaChain[9999], lines[lines.Length - 1]);
+            int last = mcmc.NSimu - 1;
+            Assert.Equal(last + "," + mcmc.aChain[last] + "," + mcmc.bChain[last] + "," + mcmc.cChain[last]
+                + "," + mcmc.sigmaChain[last], lines[lines.Length - 1]);
             cf.Close();
 
             // GO again from the same Form1 closes the first results file; no window may still write to it.
